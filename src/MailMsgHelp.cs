@@ -1,0 +1,55 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Mail;
+using System.Net.NetworkInformation;
+
+namespace EltaVik.SigmaDrawerUtil
+{
+    public class MailMsgHelp
+    {
+        private static string mail2 = "support@mail.example";
+        /// <summary>
+        /// Sends synchronously, so the caller blocks until the SMTP exchange ends; errors are not
+        /// caught here.
+        /// </summary>
+        public static void SendInfoToMailbox(string mailContent)
+        {
+            try
+            {
+                string subject = $"Drawer";
+                MailMessage mail = new MailMessage();
+
+                mail.From = new MailAddress("reports@mail.example");
+
+                mail.To.Add(mail2);
+
+                // 主题  
+                mail.Subject = subject;
+                // 内容  
+                mail.Body = mailContent;
+
+                // 是否是HTML邮件 
+                mail.IsBodyHtml = false;
+
+                // SendCompleted only fires for SendAsync, so the handler below never runs with
+                // Send.
+                SmtpClient smtp = new SmtpClient("smtp.gmail.com", 465);
+
+                NetworkCredential nc = new NetworkCredential("reports@mail.example", "<password>");
+                smtp.Credentials = nc;
+                // 如果服务器支持安全连接，则将安全连接设为true  
+                smtp.EnableSsl = true;
+                smtp.SendCompleted += (sender, e) =>
+                {
+                    Trace.WriteLine(sender.ToString());
+                };
+                smtp.Send(mail);
+                // Dispose is skipped when Send throws.
+                mail.Dispose();
+            }
+            finally
+            {
+            }
+        }
+    }
+}
