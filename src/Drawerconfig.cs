@@ -348,11 +348,10 @@ namespace EltaVik.SigmaDrawerUtil
         public string ReadString(string section, string ident, string @default)
         {
             Byte[] buffer = new Byte[65535];
-            // The return value is the number of characters copied, without the terminator, which
-            // is used to trim the zero-filled buffer.
+            // The return value is the number of bytes copied, without the terminator, so only
+            // those bytes are decoded.
             int cnt = GetPrivateProfileString(section, ident, @default, buffer, buffer.GetUpperBound(0), FileName);
-            string result = System.Text.Encoding.GetEncoding(0).GetString(buffer);
-            result = result.Substring(0, cnt);
+            string result = System.Text.Encoding.GetEncoding(0).GetString(buffer, 0, cnt);
             return result.Trim();
 
         }

@@ -50,6 +50,8 @@ namespace EltaVik.SigmaDrawerUtil
                     // between Z[low] and Z[high].
                     mid = low + (int)((high - low) * ((interValue - this[low].Z)
                         / (this[high].Z - this[low].Z)));
+                    // Past Z[high] the guess overshoots; the pair then starts at high.
+                    mid = Math.Min(mid, high);
                     // Stops when the value falls between stop mid and the next stop, which is the
                     // pair used below.
                     if (mid < (this.Count - 1) &&

@@ -9,6 +9,11 @@ namespace EltaVik.SigmaDrawerUtil
     {
         private static string mail2 = "support@mail.example";
         /// <summary>
+        /// The SMTP server the reports are sent to.
+        /// </summary>
+        public static string SmtpHost { get; set; } = "smtp.gmail.com";
+        public static int SmtpPort { get; set; } = 465;
+        /// <summary>
         /// Sends synchronously, so the caller blocks until the SMTP exchange ends; errors are not
         /// caught here.
         /// </summary>
@@ -33,7 +38,7 @@ namespace EltaVik.SigmaDrawerUtil
 
                 // SendCompleted only fires for SendAsync, so the handler below never runs with
                 // Send.
-                SmtpClient smtp = new SmtpClient("smtp.gmail.com", 465);
+                SmtpClient smtp = new SmtpClient(SmtpHost, SmtpPort);
 
                 NetworkCredential nc = new NetworkCredential("reports@mail.example", "<password>");
                 smtp.Credentials = nc;
