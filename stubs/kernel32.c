@@ -29,15 +29,17 @@ static void load(const char *path)
     fclose(f);
 }
 
+static void release(void)
+{
+    for (int i = 0; i < count; i++) free(lines[i]);
+    count = 0;
+}
+
 static int store(const char *path)
 {
     FILE *f = fopen(path, "w");
-    for (int i = 0; i < count; i++)
-    {
-        if (f) fprintf(f, "%s\n", lines[i]);
-        free(lines[i]);
-    }
-    count = 0;
+    for (int i = 0; f && i < count; i++) fprintf(f, "%s\n", lines[i]);
+    release();
     return f && fclose(f) == 0;
 }
 
@@ -191,8 +193,7 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
         memcpy(buf, value, len);
         buf[len] = 0;
     }
-    for (int i = 0; i < count; i++) free(lines[i]);
-    count = 0;
+    release();
     free(path);
     return len;
 }
