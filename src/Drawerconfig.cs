@@ -38,12 +38,12 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         private DrawerConfig()
         {
-            string sta = StartupPath;
-            if (string.IsNullOrEmpty(sta)) sta = AppDomain.CurrentDomain.BaseDirectory;
-            string cfg = sta + "\\Sigma.config";
-            FileInfo name = new(cfg);
-            FileName = name.FullName;
-            string configPath = System.IO.Path.Combine(sta, "KevConfig.xml");
+            string startupPath = StartupPath;
+            if (string.IsNullOrEmpty(startupPath)) startupPath = AppDomain.CurrentDomain.BaseDirectory;
+            string iniPath = startupPath + "\\Sigma.config";
+            FileInfo iniFile = new(iniPath);
+            FileName = iniFile.FullName;
+            string configPath = System.IO.Path.Combine(startupPath, "KevConfig.xml");
             configFile = configPath;
             DrawerConfig.ConfigFile = configPath;
         }
@@ -148,8 +148,7 @@ namespace EltaVik.SigmaDrawerUtil
 
             if (props.Any())
             {
-                var pro = props.ElementAt(0);
-                return pro;
+                return props.ElementAt(0);
             }
             return null;
         }
@@ -167,12 +166,12 @@ namespace EltaVik.SigmaDrawerUtil
             {
                 return defaultValue;
             }
-            var tmp = node.ConfigItems.FirstOrDefault(it => it.Name.Equals(configName));
-            if (tmp == null)
+            var item = node.ConfigItems.FirstOrDefault(it => it.Name.Equals(configName));
+            if (item == null)
             {
                 return defaultValue;
             }
-            return (T)tmp.Value;
+            return (T)item.Value;
         }
 
 
@@ -184,8 +183,7 @@ namespace EltaVik.SigmaDrawerUtil
         {
 
             var node = ConfigNodes.FirstOrDefault(it => it.Name == nodeName);
-            var tep = node?.ConfigItems.FirstOrDefault(it => it.Name == configName);
-            var item = tep;
+            var item = node?.ConfigItems.FirstOrDefault(it => it.Name == configName);
             if (item == null)
             {
                 Console.WriteLine($"未找到配置项: {nodeName}/{configName}");
@@ -318,10 +316,10 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         private void Prop_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            PropertyChangedEventArgsEx _e = e as PropertyChangedEventArgsEx;
-            if (_e != null)
+            PropertyChangedEventArgsEx args = e as PropertyChangedEventArgsEx;
+            if (args != null)
             {
-                this.ConfigChangedEvent?.Invoke(sender as CustomProperty, _e.ParentName);
+                this.ConfigChangedEvent?.Invoke(sender as CustomProperty, args.ParentName);
             }
         }
 
@@ -372,10 +370,10 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         public void ReadSection(string section, StringCollection idents)
         {
-            Byte[] Buffer = new Byte[16384];
-            int bufLen = GetPrivateProfileString(section, null, null, Buffer, Buffer.GetUpperBound(0), FileName);
+            Byte[] buffer = new Byte[16384];
+            int bufLen = GetPrivateProfileString(section, null, null, buffer, buffer.GetUpperBound(0), FileName);
             //对Section进行解析 
-            GetStringsFromBuffer(Buffer, bufLen, idents);
+            GetStringsFromBuffer(buffer, bufLen, idents);
         }
         /// <summary>
         /// Splits a zero-separated buffer into strings. Empty entries between consecutive zeros are
@@ -405,11 +403,10 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         public void ReadSections(StringCollection sectionList)
         {
-            Byte[] Buffer = new Byte[65535];
-            int bufLen = 0;
-            bufLen = GetPrivateProfileString(null, null, null, Buffer, Buffer.GetUpperBound(0),
+            Byte[] buffer = new Byte[65535];
+            int bufLen = GetPrivateProfileString(null, null, null, buffer, buffer.GetUpperBound(0),
                 FileName);
-            GetStringsFromBuffer(Buffer, bufLen, sectionList);
+            GetStringsFromBuffer(buffer, bufLen, sectionList);
         }
 
         public void EraseSection(string section)
@@ -438,10 +435,6 @@ namespace EltaVik.SigmaDrawerUtil
             StringCollection idents = new StringCollection();
             ReadSection(section, idents);
             return idents.IndexOf(ident) > -1;
-        }
-
-        ~DrawerConfig()
-        {
         }
     }
 }
