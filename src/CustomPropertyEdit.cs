@@ -25,17 +25,17 @@ namespace EltaVik.SigmaDrawerUtil
         }
 
         /// <summary>
-        /// fieldName is the key used for lookups; name is only the display caption. Null category
+        /// fieldName is the key used for lookups; caption is only the display name. Null category
         /// and description become empty strings.
         /// </summary>
-        public CustomProperty(string fieldName, string category, string name, object value, Type proType, 
+        public CustomProperty(string fieldName, string category, string caption, object value, Type proType, 
             string description=null, bool browsable =true,  bool readOnly=false, int itemOrder = 0) : this()
         {
             Name = fieldName;
             ItemOrder = itemOrder;
             Category = category ?? string.Empty;
             ReadOnly = readOnly;
-            Caption = name;
+            Caption = caption;
             Value = value;
             Description = description ?? string.Empty ;
             PropertyType = proType;
@@ -338,7 +338,7 @@ namespace EltaVik.SigmaDrawerUtil
         /// <summary>
         /// Same as above, but starts with the given selection index.
         /// </summary>
-        public StringComboItemConvert(string str, int nalue)
+        public StringComboItemConvert(string str, int initialValue)
         {
             hash = new List<KeyValuePair<int, string>>();
 
@@ -349,7 +349,7 @@ namespace EltaVik.SigmaDrawerUtil
             }
 
             GetConvertHash();
-            value = nalue;
+            value = initialValue;
 
         }
 
