@@ -7,7 +7,7 @@ namespace EltaVik.SigmaDrawerUtil
 {
     public class MailMsgHelp
     {
-        private static string mail2 = "support@mail.example";
+        private static string supportAddress = "support@mail.example";
         /// <summary>
         /// The SMTP server the reports are sent to.
         /// </summary>
@@ -19,42 +19,35 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         public static void SendInfoToMailbox(string mailContent)
         {
-            try
+            MailMessage mail = new MailMessage();
+
+            mail.From = new MailAddress("reports@mail.example");
+
+            mail.To.Add(supportAddress);
+
+            // 主题  
+            mail.Subject = "Drawer";
+            // 内容  
+            mail.Body = mailContent;
+
+            // 是否是HTML邮件 
+            mail.IsBodyHtml = false;
+
+            // SendCompleted only fires for SendAsync, so the handler below never runs with
+            // Send.
+            SmtpClient smtp = new SmtpClient(SmtpHost, SmtpPort);
+
+            NetworkCredential nc = new NetworkCredential("reports@mail.example", "<password>");
+            smtp.Credentials = nc;
+            // 如果服务器支持安全连接，则将安全连接设为true  
+            smtp.EnableSsl = true;
+            smtp.SendCompleted += (sender, e) =>
             {
-                string subject = $"Drawer";
-                MailMessage mail = new MailMessage();
-
-                mail.From = new MailAddress("reports@mail.example");
-
-                mail.To.Add(mail2);
-
-                // 主题  
-                mail.Subject = subject;
-                // 内容  
-                mail.Body = mailContent;
-
-                // 是否是HTML邮件 
-                mail.IsBodyHtml = false;
-
-                // SendCompleted only fires for SendAsync, so the handler below never runs with
-                // Send.
-                SmtpClient smtp = new SmtpClient(SmtpHost, SmtpPort);
-
-                NetworkCredential nc = new NetworkCredential("reports@mail.example", "<password>");
-                smtp.Credentials = nc;
-                // 如果服务器支持安全连接，则将安全连接设为true  
-                smtp.EnableSsl = true;
-                smtp.SendCompleted += (sender, e) =>
-                {
-                    Trace.WriteLine(sender.ToString());
-                };
-                smtp.Send(mail);
-                // Dispose is skipped when Send throws.
-                mail.Dispose();
-            }
-            finally
-            {
-            }
+                Trace.WriteLine(sender.ToString());
+            };
+            smtp.Send(mail);
+            // Dispose is skipped when Send throws.
+            mail.Dispose();
         }
     }
 }
