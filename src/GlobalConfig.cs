@@ -51,8 +51,7 @@ namespace EltaVik.SigmaDrawerUtil
         // 从XML文件读取配置
         private static DrawerGlobalConfig ReadFromFile()
         {
-            String xmlFile = configFile;
-            if (!File.Exists(xmlFile))
+            if (!File.Exists(configFile))
             {
                 // 如果文件不存在，返回默认配置
                 return new DrawerGlobalConfig();
@@ -63,11 +62,10 @@ namespace EltaVik.SigmaDrawerUtil
             {
                 // Read with the system default encoding, which must match the encoding Save
                 // writes.
-                using (StreamReader sr = new StreamReader(xmlFile, Encoding.Default))
+                using (StreamReader sr = new StreamReader(configFile, Encoding.Default))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(DrawerGlobalConfig));
-                    DrawerGlobalConfig myObj = (DrawerGlobalConfig)serializer.Deserialize(sr);
-                    return myObj;
+                    return (DrawerGlobalConfig)serializer.Deserialize(sr);
                 }
             }
             catch (Exception ex)
@@ -80,8 +78,7 @@ namespace EltaVik.SigmaDrawerUtil
         // 保存配置到XML文件
         public bool Save()
         {
-            String xmlFile = configFile;
-            using (StreamWriter sr = new StreamWriter(xmlFile, false, Encoding.Default))
+            using (StreamWriter sr = new StreamWriter(configFile, false, Encoding.Default))
             {
                 XmlSerializer s = new XmlSerializer(typeof(DrawerGlobalConfig));
                 s.Serialize(sr, this);

@@ -77,15 +77,13 @@ namespace EltaVik.SigmaDrawerUtil
                 {
                     mid--;
                 }
-                {
-                    // Linear blend of the two stops. Example: stops at Z 0 (0,0,0) and Z 100
-                    // (255,255,255) with a value of 25 give a factor of 0.25 and each channel
-                    // (int)63.75 = 63. Alpha is not blended; the result is opaque.
-                    double factor = (interValue - this[mid].Z) / (this[mid + 1].Z - this[mid].Z);
-                    color = Color.FromArgb((int)(this[mid].R + factor * (this[mid + 1].R - this[mid].R)),
-                        (int)(this[mid].G + factor * (this[mid + 1].G - this[mid].G)),
-                        (int)(this[mid].B + factor * (this[mid + 1].B - this[mid].B)));
-                }
+                // Linear blend of the two stops. Example: stops at Z 0 (0,0,0) and Z 100
+                // (255,255,255) with a value of 25 give a factor of 0.25 and each channel
+                // (int)63.75 = 63. Alpha is not blended; the result is opaque.
+                double factor = (interValue - this[mid].Z) / (this[mid + 1].Z - this[mid].Z);
+                color = Color.FromArgb((int)(this[mid].R + factor * (this[mid + 1].R - this[mid].R)),
+                    (int)(this[mid].G + factor * (this[mid + 1].G - this[mid].G)),
+                    (int)(this[mid].B + factor * (this[mid + 1].B - this[mid].B)));
                 return color;
             }
         }
@@ -162,7 +160,7 @@ namespace EltaVik.SigmaDrawerUtil
         [XmlIgnore]
         public SmoothMode Smooth
         {
-            get => (SmoothMode)(C);
+            get => (SmoothMode)C;
             set => C = (int)value;
         }
 

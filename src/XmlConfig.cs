@@ -134,8 +134,7 @@ namespace EltaVik.SigmaDrawerUtil
                 .Where(ele => ele.Name.ToString().Equals(key))
                 .Select(ele => ele.Value);
 
-            // LINQ never yields null here, so the result is always a list, possibly empty.
-            return lines != null ? lines.ToList() : null;
+            return lines.ToList();
         }
     }
 }
