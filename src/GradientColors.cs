@@ -48,10 +48,10 @@ namespace EltaVik.SigmaDrawerUtil
                     
                     // Interpolation search guesses the stop index from where the value sits
                     // between Z[low] and Z[high].
-                    mid = low + (int)((high - low) * ((interValue - this[low].Z)
+                    // Once high is lowered, the value can lie past Z[high] (or Z[high] can equal
+                    // Z[low]); the fraction is then capped at 1, so the pair starts at high.
+                    mid = low + (int)((high - low) * Math.Min(1.0, (interValue - this[low].Z)
                         / (this[high].Z - this[low].Z)));
-                    // Past Z[high] the guess overshoots; the pair then starts at high.
-                    mid = Math.Min(mid, high);
                     // Stops when the value falls between stop mid and the next stop, which is the
                     // pair used below.
                     if (mid < (this.Count - 1) &&
