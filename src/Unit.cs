@@ -33,7 +33,7 @@ namespace EltaVik.SigmaDrawerUtil
 		}
 
 		/// <summary>
-		/// The default of 100 ms per cm makes both time units convert to 10 mm.
+		/// The default of 100 ms per cm makes a millisecond 0.1 mm and a second 100 mm.
 		/// </summary>
 		public Unit()
 		{
@@ -58,10 +58,11 @@ namespace EltaVik.SigmaDrawerUtil
 				case EType.UNIT_DM: return 100.0;
 				case EType.UNIT_M: return 1000.0;
 				case EType.UNIT_KM: return 1000000.0;
-				// Time units map to paper length through msPerCM: 100 ms/cm × 0.1 = 10 mm.
+				// Time units map to paper length through msPerCM: 1 ms is 10 / msPerCM mm.
 				case EType.UNIT_SECOND:
+					return 10000.0 / msPerCM;
 				case EType.UNIT_MS:
-					return msPerCM * 0.1;
+					return 10.0 / msPerCM;
 				case EType.UNIT_FOOT: return 304.8;
 				case EType.UNIT_INCH: return 25.4;
 				case EType.UNIT_MILE: return 1609000.0;
@@ -71,7 +72,7 @@ namespace EltaVik.SigmaDrawerUtil
 					return 1066800.0;   // 俄国浬
 										// 俄国长度单位 1Arshin (俄文：Ap шиh) = 0.7112 米 = 0.839 码 = 28 英寸
 				case EType.UNIT_RUSSIAN_UNIT_OF_LENGTH:
-					return 2133.6;
+					return 711.2;
 				case EType.UNIT_JAPANESE_MILE:
 					return 3927300.0;   // 日本里
 				case EType.UNIT_JAPANESE_FOOT:
