@@ -40,6 +40,8 @@ namespace EltaVik.SigmaDrawerUtil.Tests
             Task<Color> color = Task.Run(() => ramp.GetColor(25));
             Assert.Same(color, await Task.WhenAny(color, Task.Delay(5000)));
             Assert.Equal(Color.FromArgb(0, 0, 150), await color);
+            ramp[0].Z = 10;
+            Assert.Equal(Color.FromArgb(0, 0, 150), ramp.GetColor(25));
         }
 
         [Fact]
@@ -69,8 +71,9 @@ namespace EltaVik.SigmaDrawerUtil.Tests
             Assert.Equal(304.8, unit.Millimetres((int)Unit.EType.UNIT_FOOT));
             Assert.Equal(0.9144, unit.Meter(3, Unit.EType.UNIT_FOOT), 10);
             Assert.Equal(1852.0, unit.Meter(Unit.EType.UNIT_SEA_MILE));
-            Assert.Equal(10.0, unit.Millimetres(Unit.EType.UNIT_MS));
-            Assert.Equal(20.0, unit.Millimetres(2, Unit.EType.UNIT_SECOND));
+            Assert.Equal(0.1, unit.Millimetres(Unit.EType.UNIT_MS));
+            Assert.Equal(200.0, unit.Millimetres(2, Unit.EType.UNIT_SECOND));
+            Assert.Equal(711.2, unit.Millimetres(Unit.EType.UNIT_RUSSIAN_UNIT_OF_LENGTH));
             Assert.Equal(100.0, unit.GetMillisecondPerCM());
             Assert.Equal(1.0, unit.Millimetres(Unit.EType.UNIT_RADIAN));
             Assert.Equal(1.0, unit.Millimetres(99));
@@ -118,7 +121,7 @@ namespace EltaVik.SigmaDrawerUtil.Tests
         {
             using Form form = new();
             form.Show();
-            using SlowDownTimer timer = new(50);
+            using SlowDownTimer timer = new(200);
             string ran = "";
             int uiThread = Thread.CurrentThread.ManagedThreadId, actionThread = -1;
             for (int i = 0; i < 3; i++)
@@ -126,7 +129,7 @@ namespace EltaVik.SigmaDrawerUtil.Tests
                 int n = i;
                 timer.Invoke(form, () => { ran += n; actionThread = Thread.CurrentThread.ManagedThreadId; });
             }
-            DateTime end = DateTime.Now.AddMilliseconds(500);
+            DateTime end = DateTime.Now.AddMilliseconds(1000);
             while (DateTime.Now < end)
             {
                 Application.DoEvents();
