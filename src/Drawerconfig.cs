@@ -236,8 +236,11 @@ namespace EltaVik.SigmaDrawerUtil
                 using (StreamReader reader = new StreamReader(filePath))
                 {
                     XmlSerializer seria = new XmlSerializer(typeof(List<ConfigNode>)); //用于导出的 
-                    this.ConfigNodes = seria.Deserialize(reader) as List<ConfigNode>;
-                    this.SetDefaultEditor(this.ConfigNodes);
+                    // Kept only once the editors are set up, so a failed load leaves the current
+                    // list, to which Instance then adds the defaults, as it was.
+                    List<ConfigNode> nodes = seria.Deserialize(reader) as List<ConfigNode>;
+                    this.SetDefaultEditor(nodes);
+                    this.ConfigNodes = nodes;
                 }
             }
             catch (Exception)

@@ -19,7 +19,7 @@ namespace EltaVik.SigmaDrawerUtil
         /// </summary>
         public static void SendInfoToMailbox(string mailContent)
         {
-            MailMessage mail = new MailMessage();
+            using MailMessage mail = new MailMessage();
 
             mail.From = new MailAddress("reports@mail.example");
 
@@ -35,7 +35,7 @@ namespace EltaVik.SigmaDrawerUtil
 
             // SendCompleted only fires for SendAsync, so the handler below never runs with
             // Send.
-            SmtpClient smtp = new SmtpClient(SmtpHost, SmtpPort);
+            using SmtpClient smtp = new SmtpClient(SmtpHost, SmtpPort);
 
             NetworkCredential nc = new NetworkCredential("reports@mail.example", "<password>");
             smtp.Credentials = nc;
@@ -46,8 +46,6 @@ namespace EltaVik.SigmaDrawerUtil
                 Trace.WriteLine(sender.ToString());
             };
             smtp.Send(mail);
-            // Dispose is skipped when Send throws.
-            mail.Dispose();
         }
     }
 }

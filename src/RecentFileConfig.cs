@@ -56,9 +56,8 @@ namespace EltaVik.SigmaDrawerUtil
                     return false;
                 }
             }
-            // Remove is case-sensitive, unlike the check above, so a path differing only in case
-            // can end up listed twice.
-            Files.Remove(filePath);
+            // Compares like the check above, so a path differing only in case is not listed twice.
+            Files.RemoveAll(f => f.Equals(filePath, StringComparison.CurrentCultureIgnoreCase));
             Files.Insert(0, filePath);
             if (Files.Count > maxFiles)
             {

@@ -28,11 +28,12 @@ namespace EltaVik.SigmaDrawerUtil
                 onceTimer.AutoReset = false;
                 onceTimer.Elapsed += OnceTimer_Elapsed;              
             }
+            // Elapsed fires on a thread-pool thread, so the action is marshalled to the control's
+            // UI thread. It is stored before the restart, so an early Elapsed cannot run the old
+            // one.
+            action = () => c.Invoke(new MethodInvoker(ac.Invoke));
             onceTimer.Stop();
             onceTimer.Start();
-            // Elapsed fires on a thread-pool thread, so the action is marshalled to the control's
-            // UI thread.
-            action = () => c.Invoke(new MethodInvoker(ac.Invoke));
         }
 
         private void OnceTimer_Elapsed(object? sender, ElapsedEventArgs e)
